@@ -1,0 +1,53 @@
+using UnityEngine;
+
+/// <summary>
+/// Template menu: with the "Default" animation it positions itself and finishes opening at once,
+/// with no transition.
+/// </summary>
+public class Menu_Sample : EX2D_GUIController {
+
+	public override void Open(string animationName) {
+		base.Open(animationName);
+	}
+
+	public override void Close(string animationName) {
+		base.Close(animationName);
+	}
+
+	protected override void AssignLocalizedStrings() {
+	}
+
+	protected override void PlayOpenAnimation(string animationName) {
+		base.PlayOpenAnimation(animationName);
+		gameObject.transform.localPosition = Vector3.zero;
+		if (animationName.Equals("Default")) {
+			OnOpened();
+		}
+	}
+
+	public override void OnOpened() {
+		base.OnOpened();
+	}
+
+	protected override void PlayCloseAnimation(string animationName) {
+		base.PlayCloseAnimation(animationName);
+		// A "Default" close also calls OnOpened, not OnClosed.
+		if (animationName.Equals("Default")) {
+			OnOpened();
+		}
+	}
+
+	public override void OnClosed() {
+		base.OnClosed();
+	}
+
+	public override void OnButtonPressed(EX2D_Button iButton) {
+		switch (iButton.name) {
+			
+			case "Yahoo":
+				break;
+			
+		}
+	}
+
+}
