@@ -48,6 +48,35 @@ public class SplitObject : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Receives InputController's "Split": iHash "objects" holds world planes. Each is taken into
+	/// this object's mesh space (normals scale by the object's scale) and cut with the slicer; the
+	/// first plane that cuts hands its pieces to PostSplit, and this object is gone after it. A
+	/// plane that misses leaves the object as it is.
+	/// </summary>
+	void Split( Hashtable iHash )
+	{
+		foreach( Plane lPlane in (Plane[])iHash[ "objects" ] )
+		{
+			if( !gameObject.active )
+			{
+				return;
+			}
+			Vector3 lPoint = transform.InverseTransformPoint( -lPlane.normal * lPlane.distance );
+			Vector3 lNormal = Vector3.Scale( transform.InverseTransformDirection( lPlane.normal ), transform.lossyScale ).normalized;
+			GameObject[] lPieces = EL_Singleton<SplitObjectController>.GetInstance().TurboSliceObject.splitByPlane( gameObject, new Vector4( lNormal.x, lNormal.y, lNormal.z, -Vector3.Dot( lNormal, lPoint ) ), true );
+			if( lPieces != null && lPieces.Length > 0 )
+			{
+				Hashtable lHash = new Hashtable();
+				lHash.Add( "objects", lPieces );
+				lHash.Add( "line", iHash[ "line" ] );
+				lHash.Add( "position", iHash[ "position" ] );
+				PostSplit( lHash );
+				return;
+			}
+		}
+	}
+
+	/// <summary>
 	/// paramData must hold "objects" (GameObject[]), "line" (Vector3 cut normal) and "position"
 	/// (Vector3). Each piece gets its volume measured and is reparented under the shared root,
 	/// reset to the given position with no rotation.
