@@ -23,8 +23,8 @@ public static class Program
 			return 0;
 		}
 		SceneBuilder.Build(lPrefs);
-		if (lSmall) SceneBuilder.SmallScreen();
-		EngineHost.Run(1f);
+		SceneBuilder.Small = lSmall;
+		SceneBuilder.Wait(1f);
 		string lLine;
 		while (!EngineHost.QuitRequested && (lLine = Console.In.ReadLine()) != null) {
 			string[] w = lLine.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -37,7 +37,7 @@ public static class Program
 				case "tap/3": SceneBuilder.Tap(new Vector3(F(w[1]), F(w[2]), 0)); break;
 				case "swipe/5": SceneBuilder.Swipe(new Vector3(F(w[1]), F(w[2]), 0), new Vector3(F(w[3]), F(w[4]), 0)); break;
 				case "key/2" when w[1] == "escape": SceneBuilder.Escape(); break;
-				case "wait/2": EngineHost.Run(F(w[1])); break;
+				case "wait/2": SceneBuilder.Wait(F(w[1])); break;
 				case "show/1": Console.Write(SceneBuilder.Show()); break;
 				default: Console.WriteLine(Usage); break;
 				}

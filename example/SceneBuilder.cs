@@ -140,6 +140,7 @@ public static class SceneBuilder
 	/// <summary>Builds the game's scene (EngineHost.Reset first), activates it and returns its root. Starts the ranking server once per process.</summary>
 	public static GameObject Build(string iPrefsPath) {
 		StartServer();
+		Small = false;
 		EngineHost.PrefsPath = iPrefsPath;
 		EngineHost.Reset();
 		Root = new GameObject("Scene");
@@ -154,7 +155,7 @@ public static class SceneBuilder
 		cam.transform.LookAt(new Vector3(0, 130, -400));
 		var trail = Go("TrailCamera", cam);
 		trail.transform.localRotation = Quaternion.identity;
-		Add<Camera>(trail).enabled = false;
+		Add<Camera>(trail);
 		Add<TrailCamera>(trail);
 		var light = Go("Directional Light", Root, 0, 500, -500);
 		light.transform.rotation = Quaternion.Euler(50, -30, 0);
@@ -465,8 +466,9 @@ public static class SceneBuilder
 		gr.PepSizeX = 100;
 		gr.PepPrefab = peps;
 		gr.FoodObjectPrefab = food;
-		gr.FirstDesk = Solid("FirstDesk", Root, Box(700, 40, 160), new Color(0.6f, 0.4f, 0.2f), 0, -20, -200);
-		gr.SecondDesk = Solid("SecondDesk", Root, Box(700, 40, 160), new Color(0.6f, 0.4f, 0.2f), 0, 80, 0);
+		gr.FirstDesk = Solid("FirstDesk", Root, Box(700, 40, 160), new Color(0.6f, 0.4f, 0.2f), 0, 30, -200);
+		gr.SecondDesk = Solid("SecondDesk", Root, Box(700, 40, 160), new Color(0.6f, 0.4f, 0.2f), 0, 130, 0);
+		gr.FirstDesk.SetActive(false); gr.SecondDesk.SetActive(false);
 		var en = GUIManagerMenu<Menu_Ending>();
 		en.PepPrefab = peps; en.FoodObjectPrefab = food;
 
@@ -515,12 +517,12 @@ public static class SceneBuilder
 	}
 	static T GUIManagerMenu<T>() where T : EX2D_GUIController { return (T)sMenus[typeof(T)]; }
 
+	static void CutObjectResources() {
+		for (int i = 0; i < sCuts.Length; i++) Solid(P(sCuts[i], 0, "CutObjects/" + sCuts[i]), Box(1, 0.1f + 0.05f * (i % 4), 1 - 0.05f * (i % 3)), new Color(1, 0.1f * i, 0.5f));
+	}
 	static void BuildResources() {
 		Solid(P("DishB", 0, "Other/DishB"), Box(1, 0.05f, 0.6f), Color.white);
-		foreach (var (n, i) in sCuts.Select((n, i) => (n, i))) {
-			float h = 0.1f + 0.05f * (i % 4);
-			Solid(P(n, 0, "CutObjects/" + n), Box(1, h, 1 - 0.05f * (i % 3)), new Color(1, 0.1f * i, 0.5f));
-		}
+		CutObjectResources();
 		foreach (var w in Data("Worlds")) {
 			var c = w.Split('\t');
 			var bg = P(c[1], 0, "Background/" + c[1]);
@@ -557,8 +559,8 @@ public static class SceneBuilder
 		cc.Index = 0;
 		cc.MAX_INDEX = list.List.Count - 1;
 		list.List.Add(new CutObjectSet { Id = list.List.Count, ResourcePath = "" });
+		CutObjectResources();
 		Seal();
-		foreach (var (n, i) in sCuts.Select((n, i) => (n, i))) Solid(P(n, 0, "CutObjects/" + n), Box(1, 0.1f + 0.05f * (i % 4), 1), Color.white);
 		Root.SetActive(true);
 		return Root;
 	}
@@ -574,7 +576,11 @@ public static class SceneBuilder
 		return All().Where(g => g.activeInHierarchy && g.name == iName).Select(g => g.GetComponent<EX2D_Button>()).Where(b => b != null).Skip(iNth - 1).FirstOrDefault();
 	}
 	public static Vector3 ScreenPos(GameObject g) { var p = GUICamera.WorldToScreenPoint(g.transform.position); p.z = 0; return p; }
-	public static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(); }
+	/// <summary>Compact screen: the phone's side keeps sending the small-screen layouts to the open menus.</summary>
+	public static bool Small;
+	public static void Frame() { EngineHost.Frame(); if (Small) SmallScreen(); }
+	public static void Frames(int n) { for (int i = 0; i < n && !EngineHost.QuitRequested; i++) Frame(); }
+	public static void Wait(float iSeconds) { Frames(Mathf.RoundToInt(iSeconds * 30)); }
 	public static bool Press(string iName, int iNth = 1) {
 		var b = FindButton(iName, iNth);
 		if (b == null) return false;
@@ -582,33 +588,44 @@ public static class SceneBuilder
 		return true;
 	}
 	public static void Tap(Vector3 p) {
-		EngineHost.SetMouse(p, true); EngineHost.Frame();
-		EngineHost.SetMouse(p, false); EngineHost.Frame();
+		EngineHost.SetMouse(p, true); Frame();
+		EngineHost.SetMouse(p, false); Frame();
 		Frames(30);
 	}
 	public static void Swipe(Vector3 a, Vector3 b, int iSteps = 6) {
-		EngineHost.SetMouse(a, true); EngineHost.Frame();
-		for (int i = 1; i <= iSteps; i++) { EngineHost.SetMouse(Vector3.Lerp(a, b, i / (float)iSteps), true); EngineHost.Frame(); }
-		EngineHost.SetMouse(b, false); EngineHost.Frame();
+		EngineHost.SetMouse(a, true); Frame();
+		for (int i = 1; i <= iSteps; i++) { EngineHost.SetMouse(Vector3.Lerp(a, b, i / (float)iSteps), true); Frame(); }
+		EngineHost.SetMouse(b, false); Frame();
 		Frames(30);
 	}
 	public static void Escape() {
-		EngineHost.SetKey(KeyCode.Escape, true); EngineHost.Frame();
+		EngineHost.SetKey(KeyCode.Escape, true); Frame();
 		EngineHost.SetKey(KeyCode.Escape, false);
 		Frames(30);
 	}
 	/// <summary>The compact layouts the phone's side asks for on small screens.</summary>
 	public static void SmallScreen() {
-		GameObject.Find("Menu_Common").SendMessage("ButtonSettingForIphone");
-		GameObject.Find("Menu_Result").SendMessage("LayoutForIphone");
+		GameObject.Find("Menu_Common")?.SendMessage("ButtonSettingForIphone");
+		GameObject.Find("Menu_Result")?.SendMessage("LayoutForIphone");
 	}
 
 	// ---- host: the screen as text ----
 	static bool OnScreen(Vector3 p) { return p.x >= 0 && p.y >= 0 && p.x <= Screen.width && p.y <= Screen.height; }
-	static bool Visible(exSpriteFont f) { return f != null && f.enabled && f.gameObject.activeInHierarchy && !string.IsNullOrEmpty(f.text) && OnScreen(ScreenPos(f.gameObject)); }
+	// On screen and, inside a scroll view, within its ScrollViewSize (what its soft clip shows).
+	static bool Shown(GameObject g) {
+		if (!OnScreen(ScreenPos(g))) return false;
+		for (var t = g.transform.parent; t != null; t = t.parent) {
+			var sv = t.GetComponent<EX2D_ScrollView>();
+			if (sv == null) continue;
+			var d = g.transform.position - t.position;
+			return Mathf.Abs(d.x) <= sv.ScrollViewSize.x / 2 && Mathf.Abs(d.y) <= sv.ScrollViewSize.y / 2;
+		}
+		return true;
+	}
+	static bool Visible(exSpriteFont f) { return f != null && f.enabled && f.gameObject.activeInHierarchy && !string.IsNullOrEmpty(f.text) && Shown(f.gameObject); }
 	static string Q(string s) { return "\"" + s.Replace("\n", " / ") + "\""; }
 
-	static string Stars(StarsIcon s) { return new string('*', s.Stars.Count(x => x.gameObject.activeInHierarchy && x.spriteName == "star_on")) + new string('-', s.Stars.Count(x => x.gameObject.activeInHierarchy && x.spriteName == "star_off")); }
+	static string Stars(StarsIcon s) { return s.Stars.All(x => !x.gameObject.activeInHierarchy) ? "none" : new string('*', s.Stars.Count(x => x.gameObject.activeInHierarchy && x.spriteName == "star_on")) + new string('-', s.Stars.Count(x => x.gameObject.activeInHierarchy && x.spriteName == "star_off")); }
 	static string Stages(List<StageButton> l) {
 		var r = new List<string>();
 		for (int i = 0; i < l.Count; i++) {
@@ -639,12 +656,27 @@ public static class SceneBuilder
 				var texts = All(b.gameObject).Select(g => g.GetComponent<exSpriteFont>()).Where(f => f != null).ToList();
 				texts.ForEach(f => skip.Add(f.gameObject));
 				skip.Add(b.gameObject);
-				if (!OnScreen(ScreenPos(b.gameObject))) continue;
+				if (!Shown(b.gameObject)) continue;
 				if (b.GetComponent<StageButton>() != null) { stages.Add(b.GetComponent<StageButton>()); continue; }
 				var shown = texts.Where(Visible).Select(f => f.text).ToList();
 				buttons.Add(b.name + (shown.Count > 0 ? "(" + string.Join(", ", shown) + ")" : "") + (!b.enabled || !b.ButtonEnable || !b.collider.enabled ? "[off]" : ""));
 			}
-			var labels = All(m.gameObject).Where(g => !skip.Contains(g) && g.activeInHierarchy).Select(g => g.GetComponent<exSpriteFont>() != null ? (Visible(g.GetComponent<exSpriteFont>()) ? Q(g.GetComponent<exSpriteFont>().text) : null) : g.GetComponent<StarsIcon>() != null ? "stars " + Stars(g.GetComponent<StarsIcon>()) : null).Where(x => x != null).ToList();
+			var labels = new List<string>();
+			int empty = 0;
+			foreach (var g in All(m.gameObject).Where(g => !skip.Contains(g) && g.activeInHierarchy)) {
+				var rc = g.GetComponent<RankingContents>();
+				if (rc != null) {
+					All(g).ToList().ForEach(x => skip.Add(x));
+					if (!Shown(g)) continue;
+					var icon = All(rc.RankIconLocator.gameObject).Select(x => x.GetComponent<exSprite>()).FirstOrDefault(x => x != null);
+					var rank = Visible(rc.Rank) ? rc.Rank.text : icon != null ? icon.spriteName : "";
+					if (rank == "" && rc.Name.text == "") empty++;
+					else labels.Add("(" + string.Join(" ", new[] { rank, rc.Name.text, rc.Score.text }.Where(x => x != "")) + ")");
+				}
+				else if (g.GetComponent<StarsIcon>() != null) labels.Add("stars " + Stars(g.GetComponent<StarsIcon>()));
+				else if (Visible(g.GetComponent<exSpriteFont>())) labels.Add(Q(g.GetComponent<exSpriteFont>().text));
+			}
+			if (empty > 0) labels.Add("(" + empty + " empty rows)");
 			if (labels.Count > 0) sb.Append(" " + string.Join(" ", labels));
 			if (stages.Count > 0) sb.Append(Stages(stages));
 			if (buttons.Count > 0) sb.Append(" | buttons: " + string.Join(" ", buttons));

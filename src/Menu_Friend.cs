@@ -74,7 +74,7 @@ public class Menu_Friend : EX2D_GUIController {
             if (invitedAddCount>0)
             {
                 EL_Singleton<PlayerController>.GetInstance().AddInviteOwnerReward(invitedAddCount);
-                GUIManager.GetMenu<Menu_Dialog>().OpenDialog("Default", GameString.GetString("FRIEND_INVITE_REWARD"), EX2D_DialogType.OK);	
+                GUIManager.GetMenu<Menu_Dialog>().OpenDialog("Default", GameString.GetString("FRIEND_INVITE_REWARD"), EX2D_DialogType.OK).CallBack = null;	
                 EL_Singleton<PlayerController>.GetInstance().InviteCount = invitedCount;
             }
         }

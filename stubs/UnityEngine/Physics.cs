@@ -53,6 +53,7 @@ public class Collider : Component
 	internal bool Hit(Vector3 o, Vector3 d, out float t, out Vector3 n, out int tri)
 	{
 		Transform tr = transform; Vector3 s = tr.lossyScale, inv = new Vector3(1 / s.x, 1 / s.y, 1 / s.z);
+		if (s.x == 0 || s.y == 0 || s.z == 0) { t = 0; n = default; tri = -1; return false; }
 		if (!LocalHit(tr.InverseTransformPoint(o), Vector3.Scale(tr.InverseTransformDirection(d), inv), out t, out n, out tri) || t < 0) return false;
 		n = tr.TransformDirection(Vector3.Scale(n, inv)).normalized;
 		return true;
