@@ -18,8 +18,11 @@ public class PlayerController : EL_Singleton<PlayerController> {
 	public int PurchasedCredit;
 	public DateTime CreditHealStartTime;
 	public DateTime ServerBootTime;
-	public bool Invited;
-	public int InviteCount;
+	private bool mInvited;
+	private int mInviteCount;
+	// Saved at once, so a reward already given is not given again after a restart.
+	public bool Invited { get { return mInvited; } set { mInvited = value; SaveCommit(); } }
+	public int InviteCount { get { return mInviteCount; } set { mInviteCount = value; SaveCommit(); } }
 	private bool mTutorialStatus;
 	private string mUserName = "";
 
@@ -40,8 +43,8 @@ public class PlayerController : EL_Singleton<PlayerController> {
 		PurchasedCredit = PlayerPrefs.GetInt("PurchasedCredit", 0);
 		CreditHealStartTime = LoadTime("CreditHealStartTime", DateTime.Now);
 		ServerBootTime = LoadTime("ServerBootTime", DateTime.MinValue);
-		Invited = PlayerPrefs.GetInt("Invited", 0) != 0;
-		InviteCount = PlayerPrefs.GetInt("InviteCount", 0);
+		mInvited = PlayerPrefs.GetInt("Invited", 0) != 0;
+		mInviteCount = PlayerPrefs.GetInt("InviteCount", 0);
 		mTutorialStatus = PlayerPrefs.GetInt("Tutorial", 0) != 0;
 		mUserName = PlayerPrefs.GetString("UserName", "");
 		SoundController.SetAudioConfig(PlayerPrefs.GetInt("SE", 1) != 0, PlayerPrefs.GetInt("BGM", 1) != 0);

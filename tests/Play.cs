@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,10 @@ static class Play
 		}
 		Answer();
 		SceneBuilder.Build(Prefs);
+		// A new scene is a new run of the app: the engine's clock restarts at 0, and so do the sound
+		// throttles' static clocks.
+		typeof(SoundController).GetField("mLastPlayedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
+		SoundController.mVibeTime = 0f;
 		SceneBuilder.Wait(1f);
 	}
 
