@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class Program
 {
-	const string Usage = "usage: press NAME [N] | tap X Y | swipe X1 Y1 X2 Y2 | key escape | wait SECONDS | show";
+	const string Usage = "usage: press NAME [N] | tap X Y | swipe X1 Y1 X2 Y2 | key escape | phone pause|resume | wait SECONDS | show";
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
@@ -37,6 +37,7 @@ public static class Program
 				case "tap/3": SceneBuilder.Tap(new Vector3(F(w[1]), F(w[2]), 0)); break;
 				case "swipe/5": SceneBuilder.Swipe(new Vector3(F(w[1]), F(w[2]), 0), new Vector3(F(w[3]), F(w[4]), 0)); break;
 				case "key/2" when w[1] == "escape": SceneBuilder.Escape(); break;
+				case "phone/2" when w[1] == "pause" || w[1] == "resume": Native.PauseBgm(w[1] == "resume"); break;
 				case "wait/2": SceneBuilder.Wait(F(w[1])); break;
 				case "show/1": Console.Write(SceneBuilder.Show()); break;
 				default: Console.WriteLine(Usage); break;

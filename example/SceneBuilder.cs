@@ -573,7 +573,7 @@ public static class SceneBuilder
 	}
 	static GameObject FindIn(GameObject iFrom, string iName) { return All(iFrom).First(g => g.name == iName); }
 	public static EX2D_Button FindButton(string iName, int iNth = 1) {
-		return All().Where(g => g.activeInHierarchy && g.name == iName).Select(g => g.GetComponent<EX2D_Button>()).Where(b => b != null).Skip(iNth - 1).FirstOrDefault();
+		return All().Where(g => g.activeInHierarchy && g.name == iName && Shown(g)).Select(g => g.GetComponent<EX2D_Button>()).Where(b => b != null).Skip(iNth - 1).FirstOrDefault();
 	}
 	public static Vector3 ScreenPos(GameObject g) { var p = GUICamera.WorldToScreenPoint(g.transform.position); p.z = 0; return p; }
 	/// <summary>Compact screen: the phone's side keeps sending the small-screen layouts to the open menus.</summary>

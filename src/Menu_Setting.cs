@@ -72,6 +72,7 @@ public class Menu_Setting : EX2D_GUIController {
 		// Runs after every press, including Close, so the buttons always reflect the flags that
 		// were just changed.
 		AssignSettingsToButton();
+		EL_Singleton<PlayerController>.GetInstance().SaveCommit();
 	}
 
 	public override void OnEscape() {

@@ -140,6 +140,7 @@ public class PlayerController : EL_Singleton<PlayerController> {
 
 	public void SetTutorialStatus(bool iStatus) {
 		mTutorialStatus = iStatus;
+		SaveCommit();
 	}
 
 	// ---- credits ----

@@ -61,6 +61,9 @@ public static class Native
 		if ( lAnswer != null && ( lAnswer.Equals( "y", StringComparison.OrdinalIgnoreCase ) || lAnswer.Equals( "yes", StringComparison.OrdinalIgnoreCase ) ) ) Send( "Menu_Result", "sendData", null );
 	}
 
+	// The phone takes the sound (iResume false) or gives it back.
+	public static void PauseBgm( bool iResume ) { Send( "SoundController", "PauseBgmFromNative", iResume ? "true" : "false" ); }
+
 	public static void RequestPurchase( int iIndex )
 	{
 		string lId = iIndex == ItemShop.ITEM_INDEX_ADSREMOVER ? ItemShop.ITEM_ID_ADSREMOVER

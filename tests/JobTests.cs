@@ -361,6 +361,13 @@ public class JobTests
 		Assert.False(Play.Open<Menu_Tutorial3>());
 		Assert.True(P.GetTutorialStatus());
 		NoErrors();
+		// The run ends on the result: the next run does not teach again.
+		Play.Start(true);
+		StartStage();
+		Assert.True(P.GetTutorialStatus());
+		Assert.False(Play.Open<Menu_Tutorial1>());
+		Assert.True(InputController.GetInstance().enabled);
+		NoErrors();
 	}
 
 	[Fact]
@@ -610,6 +617,13 @@ public class JobTests
 		Assert.False(b[1].IsLocked);
 		Assert.True(b[2].IsLocked);
 		Assert.False(Play.Open<Menu_Roulette>());
+		// The switches are kept though the run ends right after them.
+		Play.Press("Option");
+		Play.Press("BGMOn");
+		Play.Press("SEOn");
+		Play.Start(true);
+		Assert.False(SoundController.sIsBGMEnabled || SoundController.sIsSEEnabled);
+		Assert.Equal("off", Music);
 		NoErrors();
 	}
 
@@ -816,13 +830,10 @@ public class JobTests
 		SceneBuilder.Wait(0.4f);
 		SoundController.Vibe();
 		Assert.Equal(2, Handheld.vibrateCount);
-		var so = GameObject.Find("SoundController");
 		Assert.Equal("MAIN_BGM", Music);
-		so.SendMessage("PauseBgmFromNative", "false");
+		Native.PauseBgm(false);
 		Assert.Equal("off", Music);
-		so.SendMessage("PauseBgmFromNative", "");
-		Assert.Equal("off", Music);
-		so.SendMessage("PauseBgmFromNative", "true");
+		Native.PauseBgm(true);
 		Assert.Equal("MAIN_BGM", Music);
 		NoErrors();
 	}
