@@ -36,6 +36,6 @@ public class AnimationHelper : MonoBehaviour {
 		
 		// Multiplying the yaw on the left turns the root about its parent's up axis, adding to the
 		// current rotation on each call.
-		EL_Singleton<SplitObjectController>.GetInstance().rootObjects.transform.localRotation = Quaternion.Euler(0, EL_Singleton<SplitObjectController>.GetInstance().rootObjects.transform.localRotation.x + 3f, 0f) * EL_Singleton<SplitObjectController>.GetInstance().rootObjects.transform.localRotation;
+		EL_Singleton<SplitObjectController>.GetInstance().rootObjects.transform.localRotation = Quaternion.Euler(0, 3f, 0f) * EL_Singleton<SplitObjectController>.GetInstance().rootObjects.transform.localRotation;
 	}
 }

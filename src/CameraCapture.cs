@@ -100,6 +100,7 @@ public class CameraCapture : MonoBehaviour {
 		Destroy(rt);
 		
 		byte[] bytes = screenShot.EncodeToPNG();
+		Destroy(screenShot);
 		
 		File.WriteAllBytes("Assets/Captured/"+filename+".png", bytes);
 	}

@@ -137,9 +137,9 @@ public abstract class DataSetList<T,S> : MonoBehaviour where T: class where  S: 
 		List<string> aDataSetArray = new List<string>(aData.Split('\n'));
 		
 		foreach(string aDataArray in aDataSetArray){
-			// Trim also strips tabs at either end, so an empty first or last column shifts or
-			// drops the fields.
-			List<string> aDataLine = new List<string>(aDataArray.Trim().Split("\t".ToCharArray()));
+			// Only spaces and a CR are trimmed; the tabs stay, so an empty first or last column
+			// keeps its place.
+			List<string> aDataLine = new List<string>(aDataArray.Trim(' ', '\r').Split("\t".ToCharArray()));
 			
 			T aDataSet = (T)System.Activator.CreateInstance(typeof(T))	;
 			int aIndex = 0 ;

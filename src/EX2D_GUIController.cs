@@ -138,7 +138,7 @@ public class EX2D_GUIController : MonoBehaviour {
 					mPressedButton.gameObject.transform.localScale = new Vector3 (lScale.x * mPressedScale.x, lScale.y * mPressedScale.y, lScale.z * mPressedScale.z);
 					// Only buttons whose callback object has the same name as this controller
 					// react, so overlapping menus don't trigger each other's buttons.
-					if(mPressedButton.CallBackClass.name == this.gameObject.name) {
+					if(mPressedButton.CallBackClass != null && mPressedButton.CallBackClass.name == this.gameObject.name) {
 						mPressedButton.OnTouchBeganCallBack();
 					}
 				}
@@ -158,7 +158,7 @@ public class EX2D_GUIController : MonoBehaviour {
 					// The press fires only if touch began and ended on a button with the same
 					// name, and no open or close animation is running.
 					if(lPressedButton != null && lPressedButton.name == mBeginInputButton) {
-						if(!IsMoving() && lPressedButton.enabled && lPressedButton.CallBackClass.name == this.gameObject.name) {
+						if(!IsMoving() && lPressedButton.enabled && lPressedButton.CallBackClass != null && lPressedButton.CallBackClass.name == this.gameObject.name) {
 							lPressedButton.OnButtonPressedCallBack();
 						}
 					}
@@ -169,9 +169,8 @@ public class EX2D_GUIController : MonoBehaviour {
 			}
 			mPressedButton = null;
 		}
-		// GetKey is true on every frame the key is held. OnEscape guards against repeats only
-		// through the state checks.
-		if(Input.GetKey(KeyCode.Escape)) {
+		// GetKeyDown is true only on the frame the key goes down, so a held key presses back once.
+		if(Input.GetKeyDown(KeyCode.Escape)) {
 			OnEscape();
 		}
 	}

@@ -71,6 +71,7 @@ public class GUIManager : EL_Singleton<GUIManager>
                 // mDebugger is only resolved here, so Debugger must be assigned in non-release
                 // builds or this throws.
                 mDebugger = Debugger.GetComponent<EX2D_GUIController>();
+                mDebugger.gameObject.SetActiveRecursively(false);
             }
         }
     }
@@ -107,7 +108,7 @@ public class GUIManager : EL_Singleton<GUIManager>
         {
             if (item.Value.GetType() == typeof(T))
             {
-                openedMenu = item.Value.gameObject.name;
+                openedMenu = item.Key;
                 currentOpened = openedMenu;
                 item.Value.Open(animationName);
                 break;

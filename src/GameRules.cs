@@ -259,6 +259,8 @@ public class GameRules : MonoBehaviour {
 	}
 	public void SetLevel( int aLevelIndex ) {
 		LevelSet lLevelSV = DataSetList<LevelSet, Levels>.Get(aLevelIndex);
+		// ResetLevel builds the player's current stage.
+		EL_Singleton<PlayerController>.GetInstance().CurrentStage = aLevelIndex;
 		ResetLevel();
 	}
 	

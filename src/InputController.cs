@@ -58,7 +58,9 @@ public class InputController : EL_Singleton<InputController>{
 	}
 	
 	
-	public void FixedUpdate()
+	// Input is read in Update: a press or release on a frame with no physics step would be missed
+	// in FixedUpdate.
+	public void Update()
 	{
 		if (Input.GetMouseButtonDown(0)) {
             start = Input.mousePosition;
@@ -129,7 +131,7 @@ public class InputController : EL_Singleton<InputController>{
                 Vector3 point = grabBody.transform.TransformPoint(grabPoint);
                 Debug.DrawLine(mouse, point, Color.red);
 				
-				Vector3 force = (mouse - point) * (impulseScale * Time.fixedDeltaTime);
+				Vector3 force = (mouse - point) * (impulseScale * Time.deltaTime);
 				
                 grabBody.AddForceAtPosition(force, point, ForceMode.Impulse);
 				break;
@@ -202,10 +204,6 @@ public class InputController : EL_Singleton<InputController>{
 								"easetype",iTween.EaseType.linear
 								));
 
-							CutterLine.enabled = false;
-							CutterLineStart.active = false;
-							CutterLineEnd.active =false;
-
 							SoundController.PlaySE(SEClips.CARD_FLIP);
 							
 							Hashtable hash = new Hashtable();
@@ -214,6 +212,10 @@ public class InputController : EL_Singleton<InputController>{
 							splitInfoList.Add(hash);
 						}
 					}
+					// The cut line is hidden on release whether or not a ray hit anything.
+					CutterLine.enabled = false;
+					CutterLineStart.active = false;
+					CutterLineEnd.active =false;
 				
 					foreach(var source in splitInfoList) {
 						Hashtable hash = new Hashtable();
@@ -225,11 +227,12 @@ public class InputController : EL_Singleton<InputController>{
 						hash.Add("position",obj.transform.localPosition);
 						
 						// Split is sent to the hit object and to every child transform; receivers
-						// are optional.
+						// are optional. The children's list holds the object itself, which is skipped.
 						obj.gameObject.SendMessage("Split" , hash, SendMessageOptions.DontRequireReceiver);
 						
 						var objects = obj.gameObject.GetComponentsInChildren<Transform>();
 						foreach( var subObj in objects ) {
+							if (subObj == obj.transform) continue;
 							subObj.gameObject.SendMessage("Split" , hash, SendMessageOptions.DontRequireReceiver);
 						}
 					}
@@ -279,8 +282,10 @@ public class InputController : EL_Singleton<InputController>{
 	public void Disable()
 	{
 		this.enabled = false;
-		// Hiding the line end markers keeps a half-drawn cut from staying on screen while input is
-		// off.
+		// Hiding the line and its end markers, and dropping the cut, keeps a half-drawn cut from
+		// staying on screen while input is off.
+		if (inputState == InputState.CUT) inputState = InputState.NONE;
+		CutterLine.enabled = false;
 		CutterLineStart.active = false;
 		CutterLineEnd.active = false;
 	}

@@ -165,10 +165,9 @@ public class Menu_Ranking : EX2D_GUIController
                 EL_Singleton<RankingController>.GetInstance().GetRankingList().ForEach(
                     delegate( RankingElement elem )
                     {
-                        // Indexes scrollElemList before checking RankingMaxDisp, so the ranking
-                        // list must not be longer than the rows built.
-                        var obj = scrollElemList[index];
-                        var rankContents = obj.GetComponent<RankingContents>();
+                        // Entries past the rows built have no row to fill.
+                        var obj = index < scrollElemList.Count ? scrollElemList[index] : null;
+                        var rankContents = obj != null ? obj.GetComponent<RankingContents>() : null;
                         if ( index < EL_Singleton<RankingController>.GetInstance().RankingMaxDisp && index <= listLen ) {
                             if ( rankContents != null ) {
                                 rankContents.Set( elem );

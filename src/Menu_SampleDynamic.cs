@@ -38,10 +38,10 @@ public class Menu_SampleDynamic : EX2D_GUIController {
 	protected override void PlayCloseAnimation(string animationName)
 	{
 		base.PlayCloseAnimation(animationName);
-		// A "Default" close also calls OnOpened, not OnClosed.
+		// A "Default" close finishes at once.
 		if (animationName.Equals("Default"))
 		{
-			OnOpened();
+			OnClosed();
 		}
 	}
 

@@ -22,6 +22,8 @@ public class RankingContents : MonoBehaviour {
         // Ranks 1 to 3 get a medal icon in place of the number.
         if ((0 < elem.userRanking) && (elem.userRanking <= 3)) {
             CreateIcon(elem.userRanking);
+        } else {
+            ReleaseIcon();
         }
 
         //Rankは4位以下の場合のみ表示する
@@ -60,6 +62,7 @@ public class RankingContents : MonoBehaviour {
 	}
   
    public void SetOutOfRank(RankingElement elem) {
+        Rank.enabled = true;
         Rank.text = GameString.GetString("RANKING_OUT_OF_RANK");
         // Drawn smaller than the 0.5 used for numeric ranks so the out-of-rank text fits.
         Rank.scale = new Vector2(0.4f, 0.4f);

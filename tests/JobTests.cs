@@ -133,6 +133,12 @@ public class JobTests
 		Assert.Equal(1, sv.CurrentPage);
 		Assert.Equal(0, st.PagingIndicators[3].GetComponent<ToggleImage>().Index);
 		Assert.True(Play.Open<Menu_Stage>());
+		// A held back key steps back once, to the world list.
+		EngineHost.SetKey(KeyCode.Escape, true);
+		SceneBuilder.Frames(30);
+		Assert.False(Play.Open<Menu_Stage>());
+		Assert.True(Play.Open<Menu_World>() && Play.Open<Menu_Common>());
+		EngineHost.SetKey(KeyCode.Escape, false);
 		NoErrors();
 	}
 
@@ -161,6 +167,9 @@ public class JobTests
 		Assert.True(InputController.GetInstance().enabled);
 		Assert.Equal("KITCHEN", Music);
 		Assert.StartsWith("BG_Kitchen", GameRules.sInstance.BackgroundObject.name);
+		GameRules.sInstance.SetLevel(46);
+		Assert.Equal(46, P.CurrentStage);
+		Assert.Equal(3, GameRules.sInstance.Peps.Count);
 
 		Ready();
 		P.Credit = 0;
@@ -197,6 +206,9 @@ public class JobTests
 		Ready();
 		StartStage();
 		int n = DataSetList<LevelSet, Levels>.Get(P.CurrentStage).PepCount;
+		SceneBuilder.Swipe(new Vector3(20, 300, 0), new Vector3(30, 200, 0));
+		Assert.False(InputController.GetInstance().CutterLine.enabled);
+		Assert.Single(Dish());
 		while (Split.SplitObjectList.Count < n) Cut();
 		var f = Play.Menu<Menu_Face>();
 		Assert.Equal("2/2", f.TextCutCount.text);
@@ -467,6 +479,14 @@ public class JobTests
 			Assert.Equal("rankbg_your", mine.GetComponent<exSprite>().spriteName);
 			Assert.Equal(rows.Select(Points).OrderByDescending(x => x), rows.Select(Points));
 		}
+		// A reused row drops its medal for a lower rank and shows the out-of-rank label.
+		m.MyRank.Set(new RankingElement(2, name, 1));
+		m.MyRank.Set(new RankingElement(5, name, 1));
+		SceneBuilder.Frames(1);
+		Assert.Equal(0, m.MyRank.RankIconLocator.childCount);
+		m.MyRank.Set(new RankingElement(1, name, 1));
+		m.MyRank.SetOutOfRank(new RankingElement(0, "", 0));
+		Assert.True(m.MyRank.Rank.enabled);
 		Play.Press("Close");
 		Assert.False(Play.Open<Menu_Ranking>());
 		Assert.True(Play.Open<Menu_Common>());
@@ -738,7 +758,7 @@ public class JobTests
 		Assert.True(m.gameObject.activeSelf);
 		Assert.Equal(EX2D_GUIController.State.Opened, m.GetState());
 		Assert.Equal(Vector3.zero, m.transform.localPosition);
-		GUIManager.Close("Menu_SampleDynamic", "None");
+		GUIManager.Close("Menu_SampleDynamic", "Default");
 		Assert.False(m.gameObject.activeSelf);
 		Assert.Equal(EX2D_GUIController.State.Closed, m.GetState());
 		GUIManager.UnRegisterUIResource("Menu_SampleDynamic");
@@ -751,8 +771,7 @@ public class JobTests
 		Assert.True(sa.gameObject.activeSelf);
 		Assert.Equal(EX2D_GUIController.State.Opened, sa.GetState());
 		GUIManager.Close<Menu_Sample>("Default");
-		Assert.Equal(EX2D_GUIController.State.Opened, sa.GetState());
-		GUIManager.Close<Menu_Sample>("None");
+		Assert.Equal(EX2D_GUIController.State.Closed, sa.GetState());
 		Assert.False(sa.gameObject.activeSelf);
 		var te = Play.Menu<Menu_Template>();
 		GUIManager.Open("Menu_Template", "Default");

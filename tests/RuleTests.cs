@@ -182,10 +182,12 @@ public class RuleTests
 		Assert.Same(rows, RuleRows.GetInstance());
 		rows.List.Add(new RuleRow { Id = 7, Rate = 2.5f, Name = "a b", Pos = new Vector3(1, -2.5f, 3), Path = new[] { new Vector3(0, 1, 2), new Vector3(-4, 5.5f, 6) }, Tint = new Color(1, 0.5f, 0.25f, 1), Tints = new[] { Color.red, new Color(0, 0, 1, 0.5f) } });
 		rows.List.Add(new RuleRow { Id = -1, Rate = 0.125f, Name = "z", Pos = Vector3.zero, Path = new[] { Vector3.one }, Tint = Color.black, Tints = new[] { Color.white } });
+		// An empty last column keeps its place.
+		rows.List.Add(new RuleRow { Id = 3, Rate = 1, Name = "", Pos = Vector3.one, Path = new Vector3[0], Tint = Color.white, Tints = new Color[0] });
 		Assert.Equal("Id\tRate\tName\tPos\tPath\tTint\tTints", rows.DumpMembers());
 		string dump = rows.DumpDataSetList();
 		var lines = dump.Split('\n');
-		Assert.Equal(2, lines.Length);
+		Assert.Equal(3, lines.Length);
 		var cols = lines[0].Split('\t');
 		Assert.Equal(7, cols.Length);
 		Assert.Equal(new Vector3(0, 1, 2).ToString() + new Vector3(-4, 5.5f, 6), cols[4]);
@@ -193,7 +195,7 @@ public class RuleTests
 
 		rows.List.Clear();
 		rows.ImportDataSetList(dump);
-		Assert.Equal(2, RuleRows.Count());
+		Assert.Equal(3, RuleRows.Count());
 		var r = RuleRows.First();
 		Assert.Equal(7, r.Id);
 		Assert.Equal(2.5f, r.Rate);
@@ -208,6 +210,7 @@ public class RuleTests
 		Assert.Equal(-1, r.Id);
 		Assert.Equal(0.125f, r.Rate);
 		Assert.True(r.Path.Single() == Vector3.one);
+		Assert.Empty(RuleRows.Next().Tints);
 		Assert.Equal(dump, rows.DumpDataSetList());
 	}
 

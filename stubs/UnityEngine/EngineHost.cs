@@ -58,7 +58,6 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 		public static float time => (float)(frameCount / 30.0);
 		public static float deltaTime => 1f / 30f;
-		public static float fixedDeltaTime => 1f / 30f;
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -74,19 +73,19 @@ namespace UnityEngine
 	{
 		internal static Vector3 sNextPos, sPos;
 		internal static bool sNextDown, sDown, sPressed, sReleased;
-		internal static HashSet<KeyCode> sNextKeys = new HashSet<KeyCode>(), sKeys = new HashSet<KeyCode>();
+		internal static HashSet<KeyCode> sNextKeys = new HashSet<KeyCode>(), sKeys = new HashSet<KeyCode>(), sPrevKeys = new HashSet<KeyCode>();
 		internal static void BeginFrame()
 		{
 			sPressed = sNextDown && !sDown; sReleased = !sNextDown && sDown;
 			sDown = sNextDown; sPos = sNextPos;
-			sKeys = new HashSet<KeyCode>(sNextKeys);
+			sPrevKeys = sKeys; sKeys = new HashSet<KeyCode>(sNextKeys);
 		}
-		internal static void Clear() { sNextPos = sPos = Vector3.zero; sNextDown = sDown = sPressed = sReleased = false; sNextKeys.Clear(); sKeys.Clear(); }
+		internal static void Clear() { sNextPos = sPos = Vector3.zero; sNextDown = sDown = sPressed = sReleased = false; sNextKeys.Clear(); sKeys.Clear(); sPrevKeys.Clear(); }
 		public static Vector3 mousePosition => sPos;
 		public static bool GetMouseButton(int button) => button == 0 && sDown;
 		public static bool GetMouseButtonDown(int button) => button == 0 && sPressed;
 		public static bool GetMouseButtonUp(int button) => button == 0 && sReleased;
-		public static bool GetKey(KeyCode key) => sKeys.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => sKeys.Contains(key) && !sPrevKeys.Contains(key);
 		public static int touchCount => 0;
 		public static Touch GetTouch(int index) => default;
 	}
