@@ -166,8 +166,11 @@ public class Menu_Ranking : EX2D_GUIController
                     delegate( RankingElement elem )
                     {
                         // Entries past the rows built have no row to fill.
-                        var obj = index < scrollElemList.Count ? scrollElemList[index] : null;
-                        var rankContents = obj != null ? obj.GetComponent<RankingContents>() : null;
+                        if ( index >= scrollElemList.Count ) {
+                            return;
+                        }
+                        var obj = scrollElemList[index];
+                        var rankContents = obj.GetComponent<RankingContents>();
                         if ( index < EL_Singleton<RankingController>.GetInstance().RankingMaxDisp && index <= listLen ) {
                             if ( rankContents != null ) {
                                 rankContents.Set( elem );
