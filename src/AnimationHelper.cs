@@ -30,7 +30,7 @@ public class AnimationHelper : MonoBehaviour {
 
 	public void rotateFood()
 	{
-		// Toppings are put on hold before the food turns.
+		// The characters wait while the food turns.
 		foreach(GameObject pep in GameRules.sInstance.Peps)
 			pep.GetComponent<Pep>().Wait();
 		

@@ -20,7 +20,7 @@ public class EX2D_IndicatorManager : EL_Singleton<EX2D_IndicatorManager> {
         {
             foreach (MeterController _Mt in _controller)
             {
-                GameObject.Destroy(_Mt.transform.transform.gameObject);
+                GameObject.Destroy(_Mt.gameObject);
             }
         }
     }

@@ -103,13 +103,11 @@ public class GUIManager : EL_Singleton<GUIManager>
     public static void Open<T>(string animationName)
     {
         GUIManager _instance = GetInstance();
-        string openedMenu = string.Empty;
         foreach (var item in _instance.mMenuDict)
         {
             if (item.Value.GetType() == typeof(T))
             {
-                openedMenu = item.Key;
-                currentOpened = openedMenu;
+                currentOpened = item.Key;
                 item.Value.Open(animationName);
                 break;
             }

@@ -207,7 +207,7 @@ public class GameRules : MonoBehaviour {
 			lPepGameObject.transform.GetComponent<Pep>().meter.SetActiveRecursively(false);
 			lPepGameObject.transform.GetComponent<Pep>().boneAnimation.Play("base");
 			
-			GameObject obj = (GameObject)Instantiate((GameObject)Resources.Load("Other/DishB"));
+			GameObject obj = (GameObject)Instantiate(Resources.Load("Other/DishB"));
 			obj.transform.parent = lPepGameObject.transform;
 			obj.transform.localScale = new Vector3(220f, 220f, 220f);
 			obj.transform.localPosition = new Vector3(rot, 50f, -250f);

@@ -188,7 +188,7 @@ public class InputController : EL_Singleton<InputController>{
 					// sampled), and each hit gets its own split plane.
 					for (int i = 0; i < raycastCount; i++) {
 					
-						var ray = mainCamera.ScreenPointToRay(Vector3.Lerp(start, end, (float)i / (float)raycastCount));
+						var ray = mainCamera.ScreenPointToRay(Vector3.Lerp(start, end, (float)i / raycastCount));
 						RaycastHit hit;
 					
 						if (Physics.Raycast(ray, out hit)) {

@@ -92,7 +92,7 @@ public class Menu_Ending : EX2D_GUIController
         for (int i = 0; i <= 27; i++)
         {
             int randomNumber = random.Next(0, 4);
-            GameObject prefab = PepPrefab[randomNumber] as GameObject;
+            GameObject prefab = PepPrefab[randomNumber];
             GameObject result = Instantiate(prefab) as GameObject;
             Vector3 pepPosition = result.transform.position;
             if (i <= 3)
@@ -111,7 +111,7 @@ public class Menu_Ending : EX2D_GUIController
             }
             else if (i > 9 && i <= 17)
             {
-                pepPosition.x = startPostionY + (i - 12) * PepSizeX * 2 * pepScale + (PepSizeX / 2)*pepScale; ;
+                pepPosition.x = startPostionY + (i - 12) * PepSizeX * 2 * pepScale + (PepSizeX / 2)*pepScale;
                 pepPosition.y = pepPosition.y + pepZpos;
                 pepPosition.z = pepPosition.z + (pepZpos * 2);
                 result.transform.position = pepPosition;

@@ -178,7 +178,7 @@ public class Menu_Result : EX2D_GUIController {
                 coinUseDialog.CreditPrev.text     = EL_Singleton<PlayerController>.GetInstance().GetCredit().ToString();
                 // Shows the balance before and after spending one credit; the credit is spent only
                 // on OK.
-                coinUseDialog.CreditNext.text     = (EL_Singleton<PlayerController>.GetInstance().GetCredit()-1).ToString() + "";
+                coinUseDialog.CreditNext.text     = (EL_Singleton<PlayerController>.GetInstance().GetCredit()-1).ToString();
                 coinUseDialog.CallBack = delegate( EX2D_DialogButtonType buttonType ) {
                     if( buttonType == EX2D_DialogButtonType.OK ) {
                         EL_Singleton<PlayerController>.GetInstance().UseCredit();
@@ -234,7 +234,7 @@ public class Menu_Result : EX2D_GUIController {
                     };
                 }else{
                     Menu_CoinUseDialog coinUseDialog  = (Menu_CoinUseDialog)GUIManager.GetMenu<Menu_CoinUseDialog>().OpenDialog( "Default", GameString.GetString("CREDIT_USE"), EX2D_DialogType.YESNO );	
-                    coinUseDialog.CreditPrev.text     = EL_Singleton<PlayerController>.GetInstance().GetCredit().ToString() + "";
+                    coinUseDialog.CreditPrev.text     = EL_Singleton<PlayerController>.GetInstance().GetCredit().ToString();
                     coinUseDialog.CreditNext.text     = (EL_Singleton<PlayerController>.GetInstance().GetCredit()-1) + "";
                     coinUseDialog.CallBack = delegate( EX2D_DialogButtonType buttonType ) {
                         if( buttonType == EX2D_DialogButtonType.OK ) {	

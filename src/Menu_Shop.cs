@@ -57,19 +57,19 @@ public class Menu_Shop : EX2D_GUIController {
 				OnEscape();
 				break;
 			case "Button_30":
-				ItemShop.requestPurchase("ticket1");
+				ItemShop.requestPurchase(ItemShop.ITEM_ID_TICKET1);
 				break;
 			case "Button_90":
-				ItemShop.requestPurchase("ticket2");
+				ItemShop.requestPurchase(ItemShop.ITEM_ID_TICKET2);
 				break;
 			case "Button_180":
-				ItemShop.requestPurchase("ticket3");
+				ItemShop.requestPurchase(ItemShop.ITEM_ID_TICKET3);
 				break;
 			case "Button_450":
-				ItemShop.requestPurchase("ticket4");
+				ItemShop.requestPurchase(ItemShop.ITEM_ID_TICKET4);
 				break;
 			case "Button_ads":
-				ItemShop.requestPurchase("removeads");
+				ItemShop.requestPurchase(ItemShop.ITEM_ID_ADSREMOVER);
 				break;
 		}
 	}

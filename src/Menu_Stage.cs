@@ -97,7 +97,7 @@ public class Menu_Stage : EX2D_GUIController {
 
 	private void RefreshScrollContents()  {
 		// Create ScrollContents
-		int aStageIndex = EL_Singleton<PlayerController>.GetInstance().CurrentWorld*4*4*4;
+		int aStageIndex = EL_Singleton<PlayerController>.GetInstance().CurrentWorld*ColumnAlign*ColumnY*ColumnX;
 
 		int colCount = 0;
 
@@ -125,8 +125,6 @@ public class Menu_Stage : EX2D_GUIController {
 		mStageButtonList.Clear();
 
 		// Create ScrollContents
-		int aStageIndex = EL_Singleton<PlayerController>.GetInstance().CurrentWorld*4*4*4;
-
 		for(int pageX = 0; pageX < ColumnAlign; pageX++) {
 			Vector3 pagePosition = StageButtonPosition;
 			// Each page is offset by four button widths so the pages sit side by side.
@@ -145,8 +143,6 @@ public class Menu_Stage : EX2D_GUIController {
 				
 					StageButtonScrollView.Add(o);
 					o.transform.localPosition = position;
-				
-					aStageIndex++;
 				}
 			}
 		}
@@ -240,7 +236,7 @@ public class Menu_Stage : EX2D_GUIController {
 									
 									// The BGM clip is looked up from the world's KeyName, ignoring
 									// case, so every world key needs a matching BGMClips member.
-									BGMClips bgm = (BGMClips)System.Enum.Parse(typeof(BGMClips), DataSetList<WorldSet,Worlds>.Get(EL_Singleton<PlayerController>.GetInstance().CurrentWorld).KeyName.ToString(), true);
+									BGMClips bgm = (BGMClips)System.Enum.Parse(typeof(BGMClips), DataSetList<WorldSet,Worlds>.Get(EL_Singleton<PlayerController>.GetInstance().CurrentWorld).KeyName, true);
 									SoundController.PlayBGM(bgm);
 									this.IsOnEscape = false;
 									GUIManager.GetMenu<Menu_Common>().IsOnEscape = false;	

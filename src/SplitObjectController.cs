@@ -123,8 +123,7 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 		// truncated to 3 decimals. For example, shares 0.31, 0.33 and 0.36 give a spread of 0.05.
 		float allowance = SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate;
 		allowance = Mathf.Abs( allowance );
-		double roundedRate = ToRoundDown( allowance, 3 );
-		allowance = (float)roundedRate;
+		allowance = (float)ToRoundDown( allowance, 3 );
 
 		int star = 0;
 		// Thresholds are checked loosest first, so Allowance < spread gives 0 stars, and otherwise
@@ -238,8 +237,7 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 		SplitObjectList.Sort( ( GameObject a, GameObject b ) => a.GetComponent<SplitObject>().meshVolumeRate.CompareTo( b.GetComponent<SplitObject>().meshVolumeRate ) );
 		float allowance = SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate;
 		allowance = Mathf.Abs( allowance );
-		double roundedRate = ToRoundDown( allowance, 3 );
-		allowance = (float)roundedRate;
+		allowance = (float)ToRoundDown( allowance, 3 );
 
 		if( GameRules.sInstance.Peps.Count > SplitObjectList.Count )
 		{

@@ -19,7 +19,7 @@ public class WorldSet
 			GameObject.Destroy( GameRules.sInstance.BackgroundObject );
 			GameRules.sInstance.BackgroundObject = null;
 		}
-		GameRules.sInstance.BackgroundObject = (GameObject)GameObject.Instantiate( (GameObject)Resources.Load("Background/" + ResourceName ) );
+		GameRules.sInstance.BackgroundObject = (GameObject)GameObject.Instantiate( Resources.Load("Background/" + ResourceName ) );
 
 		
 	}
