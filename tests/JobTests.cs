@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test per job of PLAN.md section 8, each played through the example's scene.
+/// One test for each thing the player or the host does, played through the example's scene.
 /// </summary>
 public class JobTests
 {
@@ -60,7 +60,7 @@ public class JobTests
 	static void NoErrors() { Assert.Equal(0, EngineHost.ErrorCount); }
 
 	[Fact]
-	public void Job01_Start_OpeningMenuMusicAndBackground() {
+	public void Start_OpeningMenuMusicAndBackground() {
 		Play.Start();
 		var op = Play.Menu<Menu_Opening>();
 		Assert.True(Play.Open<Menu_Opening>());
@@ -73,7 +73,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job02_OpeningToWorldList_ShowsStarsHonorCreditsAndRefill() {
+	public void OpeningToWorldList_ShowsStarsHonorCreditsAndRefill() {
 		Play.Start();
 		for (int i = 0; i < 64; i++) P.StageStars[i] = 3;
 		P.LatestClearedStage = 63;
@@ -96,7 +96,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job03_WorldToStageList_LocksStarsAndPaging() {
+	public void WorldToStageList_LocksStarsAndPaging() {
 		Play.Start();
 		P.LatestClearedStage = 20;
 		P.StageStars[0] = 3; P.StageStars[1] = 2; P.StageStars[2] = 1;
@@ -143,7 +143,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job04_StartStage_SpendsCreditAndShowsDish() {
+	public void StartStage_SpendsCreditAndShowsDish() {
 		Ready();
 		ToStages();
 		Play.Press("StageButton");
@@ -186,7 +186,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job05_DragOnDish_TurnsIt() {
+	public void DragOnDish_TurnsIt() {
 		Ready();
 		StartStage();
 		var q = Split.rootObjects.transform.localRotation;
@@ -202,7 +202,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job06_SwipeAcrossDish_CutsGradesAndServes() {
+	public void SwipeAcrossDish_CutsGradesAndServes() {
 		Ready();
 		StartStage();
 		int n = DataSetList<LevelSet, Levels>.Get(P.CurrentStage).PepCount;
@@ -237,7 +237,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job07_TapAfterCut_ShowsResultAndSaves() {
+	public void TapAfterCut_ShowsResultAndSaves() {
 		Ready();
 		PlayStage();
 		Assert.False(Play.Open<Menu_Face>());
@@ -276,7 +276,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job08_ResultButtons_RetryNextEscapeMenuAndWorldEnd() {
+	public void ResultButtons_RetryNextEscapeMenuAndWorldEnd() {
 		Ready();
 		PlayStage();
 		Play.Press("Retry");
@@ -325,7 +325,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job09_Pause_NoPlaysOnYesLeavesToStageList() {
+	public void Pause_NoPlaysOnYesLeavesToStageList() {
 		Ready();
 		StartStage();
 		Play.Press("Pause");
@@ -349,7 +349,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job10_FirstPlay_RunsTheTutorial() {
+	public void FirstPlay_RunsTheTutorial() {
 		Play.Start();
 		StartStage();
 		var ic = InputController.GetInstance();
@@ -383,7 +383,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job11_Settings_TurnMusicAndSoundOffAndOn() {
+	public void Settings_TurnMusicAndSoundOffAndOn() {
 		Play.Start();
 		Play.Press("Start");
 		Play.Press("Option");
@@ -415,7 +415,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job12_Shop_UnpaidBuysNothingPaidAddsCredits() {
+	public void Shop_UnpaidBuysNothingPaidAddsCredits() {
 		Play.Start();
 		Play.Press("Start");
 		Play.Press("Shop");
@@ -444,7 +444,7 @@ public class JobTests
 	static int Points(RankingContents r) { return int.Parse(r.Score.text.Replace("pt", "")); }
 
 	[Fact]
-	public void Job13_Ranking_SendsScoresAndListsDailyAndWeekly() {
+	public void Ranking_SendsScoresAndListsDailyAndWeekly() {
 		string name = "Alice" + Guid.NewGuid().ToString("N").Substring(0, 6);
 		Ready();
 		PlayStage();
@@ -494,7 +494,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job14_Friends_InviteIdOnceAndOwnerRewardsUpToFive() {
+	public void Friends_InviteIdOnceAndOwnerRewardsUpToFive() {
 		Play.Start();
 		Play.Press("Start");
 		Play.Answer("3");
@@ -527,7 +527,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job15_Help_PagesByButtonsAndSwipe() {
+	public void Help_PagesByButtonsAndSwipe() {
 		Play.Start();
 		Play.Press("Start");
 		Play.Press("Help");
@@ -559,7 +559,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job16_DailyRoulette_AwardsCreditsOncePerDay() {
+	public void DailyRoulette_AwardsCreditsOncePerDay() {
 		Play.Start();
 		P.SetTutorialStatus(true);
 		Play.Press("Start");
@@ -585,7 +585,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job17_Ending_AfterLastStageBackToWorldList() {
+	public void Ending_AfterLastStageBackToWorldList() {
 		Ready();
 		PlayStage();
 		P.CurrentStage = P.LatestClearedStage = 319;
@@ -605,7 +605,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job18_Credits_RefillOverTime() {
+	public void Credits_RefillOverTime() {
 		Play.Start();
 		P.Credit = 2;
 		P.CreditHealStartTime = DateTime.Now.AddMilliseconds(-1.5 * Consts.HEAL_INTERVAL);
@@ -622,7 +622,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job19_Progress_KeptBetweenRuns() {
+	public void Progress_KeptBetweenRuns() {
 		Ready();
 		PlayStage();
 		Play.Start(true);
@@ -648,7 +648,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job20_Strings_FollowTheLanguageSlot() {
+	public void Strings_FollowTheLanguageSlot() {
 		try {
 			Property.LanguageIndex = 1;
 			Play.Start();
@@ -668,7 +668,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job21_DataLists_NavigateExportAndImport() {
+	public void DataLists_NavigateExportAndImport() {
 		Play.Start();
 		var lv = Levels.GetInstance();
 		Assert.Equal(320, Levels.Count());
@@ -694,7 +694,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job22_Capture_WritesPngsOfEachCutObject() {
+	public void Capture_WritesPngsOfEachCutObject() {
 		string cwd = Directory.GetCurrentDirectory();
 		string dir = Path.Combine(Path.GetTempPath(), "cutdish-capture-" + Guid.NewGuid().ToString("N"));
 		try {
@@ -719,7 +719,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job23_SliceEffects_SplatterPlaysThenGoes() {
+	public void SliceEffects_SplatterPlaysThenGoes() {
 		Ready();
 		StartStage();
 		var r = OnScreen();
@@ -742,7 +742,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job24_RuntimeMenus_RegisteredAndTemplatesOpen() {
+	public void RuntimeMenus_RegisteredAndTemplatesOpen() {
 		Play.Start();
 		GUIManager.RegisterUIResource("Menu_SampleDynamic", "UI/Menu_SampleDynamic");
 		var m = GUIManager.GetMenu("Menu_SampleDynamic");
@@ -784,7 +784,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job25_DebugMenu_HandlersChangeProgress() {
+	public void DebugMenu_HandlersChangeProgress() {
 		Play.Start();
 		Assert.Null(EL_Singleton<GUIManager>.GetInstance().Debugger);
 		// The release build offers no debug menu: its handlers are driven on one made here.
@@ -824,7 +824,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job26_Sound_ThrottleLoopVibrationAndPhonePause() {
+	public void Sound_ThrottleLoopVibrationAndPhonePause() {
 		Play.Start();
 		var a = Sound.audio;
 		SoundController.PlaySE(SEClips.CLEAR_1);
@@ -858,7 +858,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job27_SmallScreen_CompactLayouts() {
+	public void SmallScreen_CompactLayouts() {
 		try {
 			Screen.SetResolution(320, 480, false);
 			Ready();
