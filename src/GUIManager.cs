@@ -82,7 +82,7 @@ public class GUIManager : EL_Singleton<GUIManager>
 	/// </summary>
 	static string currentOpened = null;
 
-	#region stadard interface
+	#region standard interface
 	/// <summary>
 	/// Unknown names are ignored silently rather than throwing.
 	/// </summary>

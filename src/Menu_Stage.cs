@@ -103,7 +103,7 @@ public class Menu_Stage : EX2D_GUIController {
 
 		for(int pageX = 0; pageX < ColumnAlign; pageX++) {
 			for(int pageY = 0; pageY < ColumnY; pageY++) {
-				for(int stageY = 0; stageY < ColumnX; stageY++) {
+				for(int stageX = 0; stageX < ColumnX; stageX++) {
 					// Relies on CreateScrollContents having filled the list with 64 buttons in the
 					// same loop order.
 					GameObject stageButton = mStageButtonList[colCount];
@@ -131,10 +131,10 @@ public class Menu_Stage : EX2D_GUIController {
 			pagePosition.x = pagePosition.x + pageX*StageButtonMargin.x*ColumnAlign;
 			
 			for(int pageY = 0; pageY < ColumnY; pageY++) {
-				for(int stageY = 0; stageY < ColumnX; stageY++) {
+				for(int stageX = 0; stageX < ColumnX; stageX++) {
 					Vector3 position;
 					position.z = -1.0f;  //Mask already set -1.
-					position.x = pagePosition.x + StageButtonMargin.x*stageY;
+					position.x = pagePosition.x + StageButtonMargin.x*stageX;
 					position.y = pagePosition.y + StageButtonMargin.y*pageY;
 
 					GameObject o = (GameObject)Instantiate(StageButtonPrefab);

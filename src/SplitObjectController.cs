@@ -121,23 +121,23 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 		SplitObjectList.Sort( ( GameObject a, GameObject b ) => a.GetComponent<SplitObject>().meshVolumeRate.CompareTo( b.GetComponent<SplitObject>().meshVolumeRate ) );
 		// After sorting by share, the spread is smallest minus largest, made positive and
 		// truncated to 3 decimals. For example, shares 0.31, 0.33 and 0.36 give a spread of 0.05.
-		float allowance = SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate;
-		allowance = Mathf.Abs( allowance );
-		allowance = (float)ToRoundDown( allowance, 3 );
+		float spread = SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate;
+		spread = Mathf.Abs( spread );
+		spread = (float)ToRoundDown( spread, 3 );
 
 		int star = 0;
 		// Thresholds are checked loosest first, so Allowance < spread gives 0 stars, and otherwise
 		// spread ≤ Excellent gives 3, ≤ Nice gives 2, else 1. This assumes Excellent ≤ Nice ≤
 		// Allowance.
-		if( allowance > Allowance )
+		if( spread > Allowance )
 		{
 			star = 0;
 		}
-		else if( allowance <= Excellent )
+		else if( spread <= Excellent )
 		{
 			star = 3;
 		}
-		else if( allowance <= Nice )
+		else if( spread <= Nice )
 		{
 			star = 2;
 		}
@@ -235,9 +235,9 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 
 		LevelSet levelPair = DataSetList< LevelSet, Levels >.Get();
 		SplitObjectList.Sort( ( GameObject a, GameObject b ) => a.GetComponent<SplitObject>().meshVolumeRate.CompareTo( b.GetComponent<SplitObject>().meshVolumeRate ) );
-		float allowance = SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate;
-		allowance = Mathf.Abs( allowance );
-		allowance = (float)ToRoundDown( allowance, 3 );
+		float spread = SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate;
+		spread = Mathf.Abs( spread );
+		spread = (float)ToRoundDown( spread, 3 );
 
 		if( GameRules.sInstance.Peps.Count > SplitObjectList.Count )
 		{
@@ -259,7 +259,7 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 			CurrentStar = 0;
 			IsZero = true;
 		}
-		else if( allowance > Allowance )
+		else if( spread > Allowance )
 		{
 			// This branch and the ones after it need every piece to have an owner, which holds
 			// only when counts match.
@@ -276,7 +276,7 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 			CurrentSuccess = false;
 			CurrentStar = 0;
 		}
-		else if( allowance <= Excellent )
+		else if( spread <= Excellent )
 		{
 			foreach( GameObject pep in SplitObjectList )
 			{
@@ -285,7 +285,7 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 			CurrentSuccess = true;
 			CurrentStar = 3;
 		}
-		else if( allowance <= Nice )
+		else if( spread <= Nice )
 		{
 			foreach( GameObject pep in SplitObjectList )
 			{
@@ -323,17 +323,17 @@ public class SplitObjectController : EL_Singleton< SplitObjectController >
 	/// </summary>
 	public float CalcAccuracy( bool IsZeroFlag )
 	{
-		float allowance;
+		float accuracy;
 		if(  IsZeroFlag )
 		{
-			allowance = 0f;
+			accuracy = 0f;
 		}
 		else
 		{
-			allowance = 1f - Mathf.Abs(SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate);
+			accuracy = 1f - Mathf.Abs(SplitObjectList[ SplitObjectList.Count - 1 ].GetComponent<SplitObject>().meshVolumeRate - SplitObjectList[ 0 ].GetComponent<SplitObject>().meshVolumeRate);
 		}
 	
-		return allowance;
+		return accuracy;
 	}
 
 
