@@ -852,6 +852,9 @@ public class JobTests
 		Assert.Equal("MAIN_BGM", Music);
 		Native.PauseBgm(false);
 		Assert.Equal("off", Music);
+		// An empty mode from the phone is ignored.
+		GameObject.Find("SoundController").SendMessage("PauseBgmFromNative", "");
+		Assert.Equal("off", Music);
 		Native.PauseBgm(true);
 		Assert.Equal("MAIN_BGM", Music);
 		NoErrors();
